@@ -2,9 +2,7 @@ using AutoMapper;
 using BLL.DTO.ExportFiles;
 using BLL.DTO.Expenses;
 using BLL.DTO.Flats;
-using BLL.DTO.Landlords;
 using BLL.DTO.RentalContract;
-using BLL.DTO.Tenants;
 using BLL.DTO.Transactions;
 using BLL.Interfaces;
 using Common.Enums;
@@ -266,8 +264,7 @@ namespace BLL.Services
                     // Tenant matching uses the phone only. Calling Regex.Replace on a null
                     // PhoneNumber throws, so every stored tenant must have one.
                     var tenant = allTenants.FirstOrDefault(x => Regex.Replace(x.PhoneNumber, @"\s", "") == Regex.Replace(formattedTenantPhone, @"\s", ""));
-                    // Expenses are created only when a tenant matches. The rental contract built
-                    // here is never passed to _contractService, so no contract is saved.
+                    // The rental contract and the expenses are created only when a tenant matches.
                     if (tenant != null)
                     {
                         // Create new rental contract
@@ -283,6 +280,7 @@ namespace BLL.Services
                             EmployeeId = 9, // Specified employee ID
                             CreateTime = DateTime.UtcNow
                         };
+                        await _contractService.Create(newRentalContract);
                         // The rent expense uses the landlord's account, and utilities reuse the
                         // administration account; a value that fails to parse is stored as 0.
                         await SaveExpenses(ExpensesType.LandlordBill, flat.RentValue, landlord.AccountNumber, newFlatId.Value, null);

@@ -58,8 +58,8 @@ public class TransactionService : ITransactionService
     {
         var transaction = _mapper.Map<TransactionCreateDTO, Transaction>(item);
         await _uow.TransactionRepository.Create( transaction);
-        // The id is read right after Create, so it is only meaningful if the repository fills it
-        // in during Create.
+        // The commit stores the transaction and fills in its id.
+        _uow.Commit();
         return transaction.Id;
     }
 
@@ -90,7 +90,7 @@ public class TransactionService : ITransactionService
             {
                 if (item.Status == TransactionStatus.Spent)
                 {
-                    oldItem.InternalFlatId = flat.Id; 
+                    oldItem.InternalFlatId = flat.InternalId; 
                     oldItem.Flat = flat;
                     // IsFlatBalance must be set whenever the new status is Spent and the flat
                     // exists, or this throws.

@@ -21,7 +21,7 @@ public class UserService : IUserService
     
     public async Task<UserDTO> GetById(int id)
     {
-        var user = await _uow.UserRepository.GetById(id);
+        var user = await _uow.UserRepository.GetByID(id);
         var userDTO =  _mapper.Map<User, UserDTO>(user);
         return userDTO;
     }
@@ -31,7 +31,7 @@ public class UserService : IUserService
     /// </summary>
     public async Task Update(UserUpdateDTO item)
     {
-        var oldItem = await _uow.UserRepository.GetById(item.Id);
+        var oldItem = await _uow.UserRepository.GetByID(item.Id);
 
         if (oldItem == null) return;
         

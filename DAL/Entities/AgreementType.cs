@@ -1,0 +1,5 @@
+namespace DAL.Entities;
+
+public enum AgreementType
+{
+}

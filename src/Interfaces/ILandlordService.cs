@@ -1,0 +1,5 @@
+namespace BLL.Interfaces;
+
+public interface ILandlordService
+{
+}

@@ -1,0 +1,6 @@
+namespace BLL.Interfaces.Validation;
+
+public interface IValidationContractService
+{
+    Task<bool> ValidateContract(DateTime startDate, DateTime endDate);
+}

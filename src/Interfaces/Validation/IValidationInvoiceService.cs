@@ -1,0 +1,6 @@
+namespace BLL.Interfaces.Validation;
+
+public interface IValidationInvoiceService
+{
+    Task<bool> ValidateInvoiceBeforeRemove(int id);
+}

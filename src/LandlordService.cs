@@ -1,0 +1,7 @@
+using BLL.Interfaces;
+
+namespace BLL.Services;
+
+public class LandlordService : ILandlordService
+{
+}
