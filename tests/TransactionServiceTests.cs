@@ -1,0 +1,87 @@
+using BLL.DTO.Transactions;
+using BLL.Interfaces;
+using Common.Enums;
+using DAL.Entities;
+using DAL.Interfaces;
+using Xunit;
+
+namespace Tests;
+
+public class TransactionServiceTests : DatabaseTest
+{
+    private async Task<(Flat Flat, int TransactionId)> AddTransaction(TransactionStatus status, bool isFlatBalance)
+    {
+        var flat = await AddFlat(42, 0, false);
+        var uow = Get<IUnitOfWork>();
+        var transaction = new Transaction { Sum = 100, Status = status, IsFlatBalance = isFlatBalance, Hash = "h", Date = DateTime.UtcNow };
+        await uow.ExportFilesRepository.Create(new ExportFiles { FileName = "f.csv", Transactions = [transaction] });
+        await uow.CommitAsync();
+        return (flat, transaction.Id);
+    }
+
+    [Fact]
+    public async Task CreatesListsFindsAndDeletesTransactions()
+    {
+        var (flat, importedId) = await AddTransaction(TransactionStatus.Potential, true);
+        var exportFilesId = (await Get<ITransactionService>().GetById(importedId)).ExportFilesId;
+
+        var id = await Get<ITransactionService>().Create(
+            new TransactionCreateDTO(42, 250, TransactionStatus.FlatFound, flat.Id, exportFilesId, "Tenant payment", "h2", DateTime.UtcNow));
+
+        var service = Get<ITransactionService>();
+        Assert.Equal(new[] { id, importedId }, (await service.GetAll()).Select(x => x.Id));
+        Assert.Equal(("Tenant payment", 250m), ((await service.GetById(id)).Name, (await service.GetById(id)).Sum));
+        Assert.Equal(id, Assert.Single(await service.GetAllByFlatId(flat.Id)).Id);
+        await service.Delete(id);
+        Assert.Equal(importedId, Assert.Single(await Get<ITransactionService>().GetAll()).Id);
+    }
+
+    [Theory]
+    [InlineData(TransactionStatus.Potential, false, TransactionStatus.Spent, true, 0, 100)]
+    [InlineData(TransactionStatus.Potential, false, TransactionStatus.Spent, false, 100, 0)]
+    [InlineData(TransactionStatus.Financial, true, TransactionStatus.Spent, false, 100, 0)]
+    [InlineData(TransactionStatus.Spent, true, TransactionStatus.Potential, true, 0, -100)]
+    [InlineData(TransactionStatus.Spent, false, TransactionStatus.Financial, false, -100, 0)]
+    [InlineData(TransactionStatus.Spent, true, TransactionStatus.Spent, false, 100, -100)]
+    [InlineData(TransactionStatus.Spent, false, TransactionStatus.Spent, true, -100, 100)]
+    [InlineData(TransactionStatus.Undetermined, false, TransactionStatus.Spent, true, -100, 100)]
+    [InlineData(TransactionStatus.Undetermined, true, TransactionStatus.Spent, false, 100, -100)]
+    [InlineData(TransactionStatus.Undetermined, true, TransactionStatus.Financial, true, 0, -100)]
+    [InlineData(TransactionStatus.Potential, true, TransactionStatus.Potential, true, 0, 0)]
+    public async Task UpdateMovesTheSumBetweenFlatAndLandlord(TransactionStatus oldStatus, bool oldIsFlatBalance,
+        TransactionStatus newStatus, bool newIsFlatBalance, int flatBalance, int landlordBalance)
+    {
+        var (flat, id) = await AddTransaction(oldStatus, oldIsFlatBalance);
+
+        await Get<ITransactionService>().Update(new TransactionUpdateDTO
+        {
+            Id = id, FlatId = flat.Id, Status = newStatus, IsFlatBalance = newIsFlatBalance, Sum = 100, Description = "edited"
+        });
+
+        var stored = (await Get<IUnitOfWork>().FlatRepository.GetByID(flat.Id))!;
+        Assert.Equal((flatBalance, landlordBalance), ((int)stored.Balance!, (int)stored.Landlord.Balance!));
+        var transaction = await Get<ITransactionService>().GetById(id);
+        var changed = oldStatus != newStatus || oldIsFlatBalance != newIsFlatBalance;
+        Assert.Equal(changed ? newStatus : oldStatus, transaction.Status);
+        Assert.Equal(changed ? "edited" : null, transaction.Description);
+        Assert.Equal(newStatus == TransactionStatus.Spent ? 42 : null, transaction.InternalFlatId);
+    }
+
+    [Theory]
+    [InlineData(true, -100, 0)]
+    [InlineData(false, 0, -100)]
+    public async Task Update1TakesASpentSumOffTheFlatOrTheLandlord(bool isFlatBalance, int flatBalance, int landlordBalance)
+    {
+        var (flat, id) = await AddTransaction(TransactionStatus.Potential, isFlatBalance);
+
+        await Get<ITransactionService>().Update1(new TransactionUpdateDTO
+        {
+            Id = id, FlatId = flat.Id, Status = TransactionStatus.Spent, IsFlatBalance = isFlatBalance, Sum = 100
+        });
+
+        var stored = (await Get<IUnitOfWork>().FlatRepository.GetByID(flat.Id))!;
+        Assert.Equal((flatBalance, landlordBalance), ((int)stored.Balance!, (int)stored.Landlord.Balance!));
+        var transaction = await Get<ITransactionService>().GetById(id);
+        Assert.Equal((TransactionStatus.Spent, 42, flat.Id), (transaction.Status, transaction.InternalFlatId, transaction.FlatId));
+    }
+}
