@@ -30,7 +30,8 @@ public class TransactionServiceTests : DatabaseTest
 
         var service = Get<ITransactionService>();
         Assert.Equal(new[] { id, importedId }, (await service.GetAll()).Select(x => x.Id));
-        Assert.Equal(("Tenant payment", 250m), ((await service.GetById(id)).Name, (await service.GetById(id)).Sum));
+        var created = await service.GetById(id);
+        Assert.Equal(("Tenant payment", 250m), (created.Name, created.Sum));
         Assert.Equal(id, Assert.Single(await service.GetAllByFlatId(flat.Id)).Id);
         await service.Delete(id);
         Assert.Equal(importedId, Assert.Single(await Get<ITransactionService>().GetAll()).Id);
