@@ -179,11 +179,10 @@ namespace BLL.Services
         {
             // The most recently created active charge of this type is copied with today's UTC
             // time. If there is none, a zero-value charge with a placeholder account number is
-            // created instead. `actualRent.Value.Value` throws when the copied charge has a null
-            // value.
+            // created instead.
             var actualRent = costs.Where(x => x.Type == ExpensesType.Rent).MaxBy(x => x.CreateTime);
             var newRentDTO = actualRent != null
-                ? new ExpensesCreateDTO(ExpensesType.Rent, ExpensesStatus.Active, DateTime.UtcNow, actualRent.Value.Value, actualRent.AccountNumber, actualRent.FlatId)
+                ? new ExpensesCreateDTO(ExpensesType.Rent, ExpensesStatus.Active, DateTime.UtcNow, actualRent.Value, actualRent.AccountNumber, actualRent.FlatId)
                 : new ExpensesCreateDTO(ExpensesType.Rent, ExpensesStatus.Active, DateTime.UtcNow, 0, "000", flatId);
             var newRent = _mapper.Map<Expenses>(newRentDTO);
             await _uow.ExpensesRepository.Create(newRent);
@@ -193,7 +192,7 @@ namespace BLL.Services
         {
             var actualAdministrations = costs.Where(x => x.Type == ExpensesType.Administrations).MaxBy(x => x.CreateTime);
             var newAdministrationsDTO = actualAdministrations != null
-                ? new ExpensesCreateDTO(ExpensesType.Administrations, ExpensesStatus.Active, DateTime.UtcNow, actualAdministrations.Value.Value, actualAdministrations.AccountNumber, actualAdministrations.FlatId)
+                ? new ExpensesCreateDTO(ExpensesType.Administrations, ExpensesStatus.Active, DateTime.UtcNow, actualAdministrations.Value, actualAdministrations.AccountNumber, actualAdministrations.FlatId)
                 : new ExpensesCreateDTO(ExpensesType.Administrations, ExpensesStatus.Active, DateTime.UtcNow, 0, "0000", flatId);
             var newAdministrations = _mapper.Map<Expenses>(newAdministrationsDTO);
             await _uow.ExpensesRepository.Create(newAdministrations);
@@ -203,7 +202,7 @@ namespace BLL.Services
         {
             var actualUtilities = costs.Where(x => x.Type == ExpensesType.Utilities).MaxBy(x => x.CreateTime);
             var newUtilieDTO = actualUtilities != null
-                ? new ExpensesCreateDTO(ExpensesType.Utilities, ExpensesStatus.Active, DateTime.UtcNow, actualUtilities.Value.Value, actualUtilities.AccountNumber, actualUtilities.FlatId)
+                ? new ExpensesCreateDTO(ExpensesType.Utilities, ExpensesStatus.Active, DateTime.UtcNow, actualUtilities.Value, actualUtilities.AccountNumber, actualUtilities.FlatId)
                 : new ExpensesCreateDTO(ExpensesType.Utilities, ExpensesStatus.Active, DateTime.UtcNow, 0, "000", flatId);
             var newUtilie = _mapper.Map<Expenses>(newUtilieDTO);
             await _uow.ExpensesRepository.Create(newUtilie);
@@ -213,7 +212,7 @@ namespace BLL.Services
         {
             var actualGas = costs.Where(x => x.Type == ExpensesType.Gas).MaxBy(x => x.CreateTime);
             var newGasDTO = actualGas != null
-                ? new ExpensesCreateDTO(ExpensesType.Gas, ExpensesStatus.Active, DateTime.UtcNow, actualGas.Value.Value, actualGas.AccountNumber, actualGas.FlatId)
+                ? new ExpensesCreateDTO(ExpensesType.Gas, ExpensesStatus.Active, DateTime.UtcNow, actualGas.Value, actualGas.AccountNumber, actualGas.FlatId)
                 : new ExpensesCreateDTO(ExpensesType.Gas, ExpensesStatus.Active, DateTime.UtcNow, 0, "000", flatId);
             var newGas = _mapper.Map<Expenses>(newGasDTO);
             await _uow.ExpensesRepository.Create(newGas);
@@ -247,9 +246,11 @@ namespace BLL.Services
         private async Task ProcessBatchAsync(List<Flat> flats)
         {
             int retryCount = 0;
+            var stagedFlatIds = new HashSet<int>();
 
-            // Each attempt re-runs the whole batch, so a partly applied pass is skipped per flat
-            // by the deduction-history check below. The batch is retried at most three times, one
+            // Each attempt re-runs the whole batch. A failed commit leaves the earlier attempt's
+            // changes staged, so a flat staged before is skipped, as is one whose deduction the
+            // history check below finds committed. The batch is retried at most three times, one
             // second apart, and the third failure is rethrown to the caller.
             while (retryCount < 3)
             {
@@ -268,7 +269,7 @@ namespace BLL.Services
                             d.CreateTime.Month == currentMonth &&
                             d.CreateTime.Year == currentYear);
 
-                        if (hasDeductionThisMonth)
+                        if (hasDeductionThisMonth || !stagedFlatIds.Add(flat.Id))
                         {
                             continue;
                         }

@@ -109,16 +109,13 @@ namespace BLL.Services
 
             foreach (var tr in tenantBills)
             {
-                // Convert.ToInt32 throws on a non-numeric flat number, which stops the whole
-                // import after the file record has already been committed.
-                int flatNumber = Convert.ToInt32(tr.flatNumber);
-                // The hash key is built from flat number, name, sum, account number and title
-                // only; the date is left out, so two payments that match on those fields but
-                // differ in date get the same hash, and the later one is skipped as a duplicate.
-                // The sum appears twice in the concatenation, and changing this order or content
-                // changes every hash, so earlier imports would no longer be recognised as
-                // duplicates.
-                string originalStr = tr.flatNumber + tr.name + tr.sum.ToString() + tr.sum.ToString() + tr.accountNumber + tr.title;
+                // A flat number that is not a number matches no flat, so the bill is stored as
+                // not found.
+                int? flatNumber = int.TryParse(tr.flatNumber, out var number) ? number : null;
+                // The hash key is built from flat number, name, sum, date, account number and
+                // title. Changing this order or content changes every hash, so earlier imports
+                // would no longer be recognised as duplicates.
+                string originalStr = tr.flatNumber + tr.name + tr.sum.ToString() + tr.date.ToString() + tr.accountNumber + tr.title;
                 string trHash = Hash.CreateSHA256(originalStr);
 
                 bool hasSameTransaction = allTransactionDTOs.Any(x => x.Hash == trHash);
@@ -148,8 +145,8 @@ namespace BLL.Services
                 // Same parsing and hashing as for tenant bills, so a landlord bill and a tenant
                 // bill with identical fields share a hash, and whichever is seen second is
                 // skipped.
-                int flatNumber = Convert.ToInt32(tr.flatNumber);
-                string originalStr = tr.flatNumber + tr.name + tr.sum.ToString() + tr.sum.ToString() + tr.accountNumber + tr.title;
+                int? flatNumber = int.TryParse(tr.flatNumber, out var number) ? number : null;
+                string originalStr = tr.flatNumber + tr.name + tr.sum.ToString() + tr.date.ToString() + tr.accountNumber + tr.title;
                 string trHash = Hash.CreateSHA256(originalStr);
 
                 bool hasSameTransaction = allTransactionDTOs.Any(x => x.Hash == trHash);
@@ -190,9 +187,9 @@ namespace BLL.Services
             int hardCodeValue = 0; // temporigly
             int countLandlords = 0;
 
-            // The existing internal IDs are read once, so a flat created earlier in this loop is
-            // not seen by the check, and a repeated InternalId in the input creates a second flat.
-            var allFlatsInternalIds = (await _flatService.GetAll()).Select(x => x.InternalId);
+            // The existing internal IDs are read once, and each flat created in this loop is
+            // added, so a repeated InternalId in the input creates no second flat.
+            var allFlatsInternalIds = (await _flatService.GetAll()).Select(x => x.InternalId).ToList();
             var allTenants = (await _uow.TenantRepository.GetAll()).ToList();
             var allLandlords = (await _uow.LandlordRepository.GetAll()).ToList();
             var bugEmails = new List<KeyValuePair<int, string>>();
@@ -257,13 +254,13 @@ namespace BLL.Services
                     // Create flat and get ID
                     var newFlatId = await _flatService.CreateAndReturnId(newFlat);
                     ++countSyncFlats;
+                    allFlatsInternalIds.Add(flat.InternalId);
 
                     // Format tenant's phone
                     string tenantPhoneCleaned = flat.TenantPhone != null ? Regex.Replace(flat.TenantPhone, @"[^\d]", "") : "";
                     string formattedTenantPhone = $"+48{tenantPhoneCleaned}";
-                    // Tenant matching uses the phone only. Calling Regex.Replace on a null
-                    // PhoneNumber throws, so every stored tenant must have one.
-                    var tenant = allTenants.FirstOrDefault(x => Regex.Replace(x.PhoneNumber, @"\s", "") == Regex.Replace(formattedTenantPhone, @"\s", ""));
+                    // Tenant matching uses the phone only; a stored tenant without one never matches.
+                    var tenant = allTenants.FirstOrDefault(x => x.PhoneNumber != null && Regex.Replace(x.PhoneNumber, @"\s", "") == Regex.Replace(formattedTenantPhone, @"\s", ""));
                     // The rental contract and the expenses are created only when a tenant matches.
                     if (tenant != null)
                     {

@@ -72,8 +72,8 @@ public class TransactionService : ITransactionService
     }
 
     /// <summary>
-    /// Applies the new values and, only for status Spent, subtracts the sum from the flat balance
-    /// or, when IsFlatBalance is false, from the landlord balance.
+    /// Applies the new values and, only when the status becomes Spent, subtracts the sum from the
+    /// flat balance or, when IsFlatBalance is false, from the landlord balance.
     /// </summary>
     public async Task Update1(TransactionUpdateDTO item)
     {
@@ -82,13 +82,15 @@ public class TransactionService : ITransactionService
 
         if (oldItem == null) return;
         {
+            var wasSpent = oldItem.Status == TransactionStatus.Spent;
             oldItem.Status = item.Status;
             oldItem.Description = item.Description;
             oldItem.Sum = item.Sum;
             
             if (flat != null)
             {
-                if (item.Status == TransactionStatus.Spent)
+                // A transaction that is already Spent had its sum taken off before.
+                if (item.Status == TransactionStatus.Spent && !wasSpent)
                 {
                     oldItem.InternalFlatId = flat.InternalId; 
                     oldItem.Flat = flat;
@@ -124,13 +126,6 @@ public class TransactionService : ITransactionService
 
         if (flat != null)
         {
-            // With neither status nor balance side changed, it returns before saving, so
-            // Description and Sum edits are dropped and nothing is committed.
-            if (item.Status == oldItem.Status && oldItem.IsFlatBalance == item.IsFlatBalance)
-            {
-                return;
-            }
-
             // Here IsFlatBalance true credits the landlord and false credits the flat, the
             // opposite side from Update1.
             if (oldItem.Status == TransactionStatus.Potential && item.Status == TransactionStatus.Spent)
@@ -170,20 +165,18 @@ public class TransactionService : ITransactionService
             // Die Transaktion wird von spent in potential
             if (oldItem.Status == TransactionStatus.Spent && item.Status == TransactionStatus.Potential)
             {
-                // Leaving Spent clears the flat link and takes the sum back off the side recorded
-                // on the old item.
+                // Leaving Spent clears the flat link and takes the booked sum back off the side
+                // recorded on the old item.
                 oldItem.InternalFlatId = null;
                 oldItem.Flat = null;
                 if (oldItem.IsFlatBalance!.Value)
                 {
-                    // The new sum is subtracted, not the one booked earlier; if Sum changed in the
-                    // same edit the balances drift by the difference.
-                    flat.Landlord.Balance -= item.Sum;
+                    flat.Landlord.Balance -= oldItem.Sum;
                     await _uow.LandlordRepository.Update(flat.Landlord);
                 }
                 else
                 {
-                    flat.Balance -= item.Sum;
+                    flat.Balance -= oldItem.Sum;
                     await _uow.FlatRepository.Update(flat);
                 }
             }
@@ -195,12 +188,12 @@ public class TransactionService : ITransactionService
                 oldItem.Flat = null;
                 if (oldItem.IsFlatBalance!.Value)
                 {
-                    flat.Landlord.Balance -= item.Sum;
+                    flat.Landlord.Balance -= oldItem.Sum;
                     await _uow.LandlordRepository.Update(flat.Landlord);
                 }
                 else
                 {
-                    flat.Balance -= item.Sum;
+                    flat.Balance -= oldItem.Sum;
                     await _uow.FlatRepository.Update(flat);
                 }
             }
@@ -211,8 +204,9 @@ public class TransactionService : ITransactionService
             {
                 oldItem.InternalFlatId = flat.InternalId;
                 oldItem.Flat = flat;
-                // Moving 100 from landlord to flat: landlord -100, flat +100, total unchanged.
-                flat.Landlord.Balance -= item.Sum;
+                // Moving 100 from landlord to flat: landlord -100, flat +100, total unchanged. When
+                // the sum changes too, the booked sum comes off and the new sum goes on.
+                flat.Landlord.Balance -= oldItem.Sum;
                 flat.Balance += item.Sum;
                 await _uow.LandlordRepository.Update(flat.Landlord);
                 await _uow.FlatRepository.Update(flat);
@@ -225,7 +219,7 @@ public class TransactionService : ITransactionService
                 oldItem.InternalFlatId = flat.InternalId;
                 oldItem.Flat = flat;
                 flat.Landlord.Balance += item.Sum;
-                flat.Balance -= item.Sum;
+                flat.Balance -= oldItem.Sum;
                 await _uow.LandlordRepository.Update(flat.Landlord);
                 await _uow.FlatRepository.Update(flat);
             }
@@ -237,7 +231,7 @@ public class TransactionService : ITransactionService
                 oldItem.InternalFlatId = flat.InternalId;
                 oldItem.Flat = flat;
                 flat.Landlord.Balance += item.Sum;
-                flat.Balance -= item.Sum;
+                flat.Balance -= oldItem.Sum;
                 await _uow.LandlordRepository.Update(flat.Landlord);
                 await _uow.FlatRepository.Update(flat);
             }
@@ -248,7 +242,7 @@ public class TransactionService : ITransactionService
             {
                 oldItem.InternalFlatId = flat.InternalId;
                 oldItem.Flat = flat;
-                flat.Landlord.Balance -= item.Sum;
+                flat.Landlord.Balance -= oldItem.Sum;
                 flat.Balance += item.Sum;
                 await _uow.LandlordRepository.Update(flat.Landlord);
                 await _uow.FlatRepository.Update(flat);
@@ -260,12 +254,12 @@ public class TransactionService : ITransactionService
                 oldItem.Flat = null;
                 if (oldItem.IsFlatBalance!.Value)
                 {
-                    flat.Landlord.Balance -= item.Sum;
+                    flat.Landlord.Balance -= oldItem.Sum;
                     await _uow.LandlordRepository.Update(flat.Landlord);
                 }
                 else
                 {
-                    flat.Balance -= item.Sum;
+                    flat.Balance -= oldItem.Sum;
                     await _uow.FlatRepository.Update(flat);
                 }
             }
@@ -276,8 +270,8 @@ public class TransactionService : ITransactionService
         }
         
         
-        // Status is assigned last because every transition check above compares against the stored
-        // status.
+        // Status and Sum are assigned last because every transition check above compares against
+        // the stored status and takes off the stored sum.
         oldItem.Status = item.Status;
         oldItem.Description = item.Description;
         oldItem.Sum = item.Sum;

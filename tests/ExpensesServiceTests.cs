@@ -1,7 +1,9 @@
 using BLL.DTO.Expenses;
 using BLL.Interfaces;
 using Common.Enums;
+using DAL;
 using DAL.Interfaces;
+using Microsoft.EntityFrameworkCore;
 using Xunit;
 
 namespace Tests;
@@ -76,14 +78,14 @@ public class ExpensesServiceTests : DatabaseTest
     [Fact]
     public async Task GeneratesInvoicesFromTheNewestChargeOfEachTypeOrZero()
     {
-        var flat = await AddFlat(1, 0, true, (ExpensesType.Rent, 900), (ExpensesType.Rent, 1000), (ExpensesType.Gas, 50), (ExpensesType.Parking, 200));
+        var flat = await AddFlat(1, 0, true, (ExpensesType.Rent, 900), (ExpensesType.Rent, 1000), (ExpensesType.Gas, null), (ExpensesType.Parking, 200));
 
         await Get<IExpensesService>().GenerateNewTenantInvoices(flat.Id);
         var invoices = (await Get<IExpensesService>().GetTenantInvoicr(flat.Id)).ToList();
 
         var generated = invoices.Where(x => !flat.Expenses.Any(e => e.Id == x.Id)).OrderBy(x => x.Type).ToList();
         Assert.Equal(new[] { ExpensesType.Rent, ExpensesType.Administrations, ExpensesType.Utilities, ExpensesType.Gas }, generated.Select(x => x.Type));
-        Assert.Equal(new decimal?[] { 1000, 0, 0, 50 }, generated.Select(x => x.Value));
+        Assert.Equal(new decimal?[] { 1000, 0, 0, null }, generated.Select(x => x.Value));
         Assert.Equal(new[] { "acc1", "0000", "000", "acc2" }, generated.Select(x => x.AccountNumber));
         Assert.Equal(7, invoices.Count);
     }
@@ -106,6 +108,25 @@ public class ExpensesServiceTests : DatabaseTest
         var history = (await uow.BalanceDeductionsHistoryRepository.GetAll()).ToList();
         Assert.Equal(11, history.Count);
         Assert.Contains(history, x => x.FlatId == first.Id && x.Sum == 620 && x.UpdatedBalance == 380);
+    }
+
+    [Fact]
+    public async Task MonthlyChargeRetriedAfterAFailedCommitDeductsOnce()
+    {
+        var flat = await AddFlat(1, 1000, true, (ExpensesType.Rent, 500));
+        // The first insert of a history row fails, as a passing database error would.
+        Get<RentalDbContext>().Database.ExecuteSqlRaw("""
+            CREATE SEQUENCE fail_once;
+            CREATE FUNCTION fail_once() RETURNS trigger AS $$
+            BEGIN IF nextval('fail_once') = 1 THEN RAISE EXCEPTION 'passing error'; END IF; RETURN NEW; END $$ LANGUAGE plpgsql;
+            CREATE TRIGGER fail_once BEFORE INSERT ON "BalanceDeductionsHistories" FOR EACH ROW EXECUTE FUNCTION fail_once();
+            """);
+
+        await Get<IExpensesService>().MonthlyCharge();
+
+        var uow = Get<IUnitOfWork>();
+        Assert.Equal(500, (await uow.FlatRepository.GetByID(flat.Id))!.Balance);
+        Assert.Equal(500, Assert.Single(await uow.BalanceDeductionsHistoryRepository.GetAll()).Sum);
     }
 
     [Fact]

@@ -11,8 +11,8 @@ namespace Tests;
 
 public class ExportFilesServiceTests : DatabaseTest
 {
-    private static (string, string, decimal, string, string, DateTime) Bill(string flatNumber, string name, decimal sum) =>
-        (flatNumber, name, sum, "11100000000000000000000001", "Rent " + flatNumber, DateTime.UtcNow);
+    private static (string, string, decimal, string, string, DateTime) Bill(string flatNumber, string name, decimal sum, int month = 1) =>
+        (flatNumber, name, sum, "11100000000000000000000001", "Rent " + flatNumber, new DateTime(2026, month, 10, 0, 0, 0, DateTimeKind.Utc));
 
     [Fact]
     public async Task ImportsTenantBillsToFlatsAndLandlordBillsToLandlords()
@@ -21,7 +21,7 @@ public class ExportFilesServiceTests : DatabaseTest
         var noBalance = await AddFlat(102, null, true);
 
         var id = await Get<IExportFilesService>().Create("file-hash", "statement.csv",
-            [Bill("101", "Owner payout", 40)],
+            [Bill("101", "Owner payout", 40), Bill("", "No flat number", 70)],
             [Bill("101", "Tenant payment", 300), Bill("102", "Tenant payment", 200), Bill("999", "Unknown", 50)]);
 
         var uow = Get<IUnitOfWork>();
@@ -30,9 +30,9 @@ public class ExportFilesServiceTests : DatabaseTest
         Assert.Equal(40, stored.Landlord.Balance);
         Assert.Null((await uow.FlatRepository.GetByID(noBalance.Id))!.Balance);
         var import = await Get<IExportFilesService>().GetFullModel(id!.Value);
-        Assert.Equal((4, 3), (import.CountAll, import.CountSuccessful));
-        var unknown = Assert.Single(import.Transactions, x => x.Status == TransactionStatus.FlatNotFound);
-        Assert.Equal(("Unknown", null), (unknown.Name, unknown.FlatId));
+        Assert.Equal((5, 3), (import.CountAll, import.CountSuccessful));
+        var unknown = import.Transactions.Where(x => x.Status == TransactionStatus.FlatNotFound).OrderBy(x => x.Name);
+        Assert.Equal(new[] { ("No flat number", (int?)null), ("Unknown", null) }, unknown.Select(x => (x.Name, x.FlatId)));
         Assert.True(await Get<IValidationExportFilesService>().CanSync("file-hash"));
         Assert.False(await Get<IValidationExportFilesService>().CanSync("other-hash"));
     }
@@ -43,12 +43,13 @@ public class ExportFilesServiceTests : DatabaseTest
         var flat = await AddFlat(101, 0, true);
         await Get<IExportFilesService>().Create("first", "first.csv", [], [Bill("101", "Tenant payment", 300)]);
 
-        var id = await Get<IExportFilesService>().Create("second", "second.csv", [Bill("101", "Tenant payment", 300)], [Bill("101", "Tenant payment", 300)]);
+        var id = await Get<IExportFilesService>().Create("second", "second.csv", [Bill("101", "Tenant payment", 300)],
+            [Bill("101", "Tenant payment", 300), Bill("101", "Tenant payment", 300, month: 2)]);
 
-        Assert.Equal(300, (await Get<IUnitOfWork>().FlatRepository.GetByID(flat.Id))!.Balance);
+        Assert.Equal(600, (await Get<IUnitOfWork>().FlatRepository.GetByID(flat.Id))!.Balance);
         var import = await Get<IExportFilesService>().GetFullModel(id!.Value);
-        Assert.Equal((2, 0), (import.CountAll, import.CountSuccessful));
-        Assert.Empty(import.Transactions);
+        Assert.Equal((3, 1), (import.CountAll, import.CountSuccessful));
+        Assert.Equal(2, Assert.Single(import.Transactions).Date.Month);
     }
 
     [Fact]
@@ -71,7 +72,7 @@ public class ExportFilesServiceTests : DatabaseTest
     [Fact]
     public async Task SyncCreatesNewFlatsOfKnownLandlordsWithContractAndChargesForAKnownTenant()
     {
-        await AddFlat(7, 0, false);
+        await AddFlat(7, 0, true);
         var uow = Get<IUnitOfWork>();
         var byEmail = new Landlord { Email = "Owner@Example.com", AccountNumber = "landlord-acc" };
         var byPhone = new Landlord { PhoneNumber = "+48 500 100 200" };

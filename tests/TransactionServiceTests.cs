@@ -38,47 +38,48 @@ public class TransactionServiceTests : DatabaseTest
     }
 
     [Theory]
-    [InlineData(TransactionStatus.Potential, false, TransactionStatus.Spent, true, 0, 100)]
-    [InlineData(TransactionStatus.Potential, false, TransactionStatus.Spent, false, 100, 0)]
-    [InlineData(TransactionStatus.Financial, true, TransactionStatus.Spent, false, 100, 0)]
+    [InlineData(TransactionStatus.Potential, false, TransactionStatus.Spent, true, 0, 150)]
+    [InlineData(TransactionStatus.Potential, false, TransactionStatus.Spent, false, 150, 0)]
+    [InlineData(TransactionStatus.Financial, true, TransactionStatus.Spent, false, 150, 0)]
     [InlineData(TransactionStatus.Spent, true, TransactionStatus.Potential, true, 0, -100)]
     [InlineData(TransactionStatus.Spent, false, TransactionStatus.Financial, false, -100, 0)]
-    [InlineData(TransactionStatus.Spent, true, TransactionStatus.Spent, false, 100, -100)]
-    [InlineData(TransactionStatus.Spent, false, TransactionStatus.Spent, true, -100, 100)]
-    [InlineData(TransactionStatus.Undetermined, false, TransactionStatus.Spent, true, -100, 100)]
-    [InlineData(TransactionStatus.Undetermined, true, TransactionStatus.Spent, false, 100, -100)]
+    [InlineData(TransactionStatus.Spent, true, TransactionStatus.Spent, false, 150, -100)]
+    [InlineData(TransactionStatus.Spent, false, TransactionStatus.Spent, true, -100, 150)]
+    [InlineData(TransactionStatus.Undetermined, false, TransactionStatus.Spent, true, -100, 150)]
+    [InlineData(TransactionStatus.Undetermined, true, TransactionStatus.Spent, false, 150, -100)]
     [InlineData(TransactionStatus.Undetermined, true, TransactionStatus.Financial, true, 0, -100)]
     [InlineData(TransactionStatus.Potential, true, TransactionStatus.Potential, true, 0, 0)]
-    public async Task UpdateMovesTheSumBetweenFlatAndLandlord(TransactionStatus oldStatus, bool oldIsFlatBalance,
+    public async Task UpdateTakesTheBookedSumOffAndPutsTheNewSumOn(TransactionStatus oldStatus, bool oldIsFlatBalance,
         TransactionStatus newStatus, bool newIsFlatBalance, int flatBalance, int landlordBalance)
     {
         var (flat, id) = await AddTransaction(oldStatus, oldIsFlatBalance);
 
         await Get<ITransactionService>().Update(new TransactionUpdateDTO
         {
-            Id = id, FlatId = flat.Id, Status = newStatus, IsFlatBalance = newIsFlatBalance, Sum = 100, Description = "edited"
+            Id = id, FlatId = flat.Id, Status = newStatus, IsFlatBalance = newIsFlatBalance, Sum = 150, Description = "edited"
         });
 
         var stored = (await Get<IUnitOfWork>().FlatRepository.GetByID(flat.Id))!;
         Assert.Equal((flatBalance, landlordBalance), ((int)stored.Balance!, (int)stored.Landlord.Balance!));
         var transaction = await Get<ITransactionService>().GetById(id);
-        var changed = oldStatus != newStatus || oldIsFlatBalance != newIsFlatBalance;
-        Assert.Equal(changed ? newStatus : oldStatus, transaction.Status);
-        Assert.Equal(changed ? "edited" : null, transaction.Description);
+        Assert.Equal((newStatus, "edited", 150m), (transaction.Status, transaction.Description, transaction.Sum));
         Assert.Equal(newStatus == TransactionStatus.Spent ? 42 : null, transaction.InternalFlatId);
     }
 
     [Theory]
     [InlineData(true, -100, 0)]
     [InlineData(false, 0, -100)]
-    public async Task Update1TakesASpentSumOffTheFlatOrTheLandlord(bool isFlatBalance, int flatBalance, int landlordBalance)
+    public async Task Update1TakesASpentSumOffTheFlatOrTheLandlordOnce(bool isFlatBalance, int flatBalance, int landlordBalance)
     {
         var (flat, id) = await AddTransaction(TransactionStatus.Potential, isFlatBalance);
 
-        await Get<ITransactionService>().Update1(new TransactionUpdateDTO
+        foreach (var description in new[] { null, "edited" })
         {
-            Id = id, FlatId = flat.Id, Status = TransactionStatus.Spent, IsFlatBalance = isFlatBalance, Sum = 100
-        });
+            await Get<ITransactionService>().Update1(new TransactionUpdateDTO
+            {
+                Id = id, FlatId = flat.Id, Status = TransactionStatus.Spent, IsFlatBalance = isFlatBalance, Sum = 100, Description = description
+            });
+        }
 
         var stored = (await Get<IUnitOfWork>().FlatRepository.GetByID(flat.Id))!;
         Assert.Equal((flatBalance, landlordBalance), ((int)stored.Balance!, (int)stored.Landlord.Balance!));
