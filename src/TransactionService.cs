@@ -16,7 +16,6 @@ public class TransactionService : ITransactionService
 {
     private readonly IUnitOfWork _uow;
     private readonly IMapper _mapper;
-    private ITransactionService _transactionServiceImplementation;
 
     public TransactionService(IUnitOfWork uow, IMapper mapper)
     {
@@ -81,36 +80,35 @@ public class TransactionService : ITransactionService
         var flat = await _uow.FlatRepository.GetByID(item.FlatId);
 
         if (oldItem == null) return;
+        var wasSpent = oldItem.Status == TransactionStatus.Spent;
+        oldItem.Status = item.Status;
+        oldItem.Description = item.Description;
+        oldItem.Sum = item.Sum;
+        
+        if (flat != null)
         {
-            var wasSpent = oldItem.Status == TransactionStatus.Spent;
-            oldItem.Status = item.Status;
-            oldItem.Description = item.Description;
-            oldItem.Sum = item.Sum;
-            
-            if (flat != null)
+            // A transaction that is already Spent had its sum taken off before.
+            if (item.Status == TransactionStatus.Spent && !wasSpent)
             {
-                // A transaction that is already Spent had its sum taken off before.
-                if (item.Status == TransactionStatus.Spent && !wasSpent)
+                oldItem.InternalFlatId = flat.InternalId; 
+                oldItem.Flat = flat;
+                // IsFlatBalance must be set whenever the new status is Spent and the flat
+                // exists, or this throws.
+                if (item.IsFlatBalance!.Value)
                 {
-                    oldItem.InternalFlatId = flat.InternalId; 
-                    oldItem.Flat = flat;
-                    // IsFlatBalance must be set whenever the new status is Spent and the flat
-                    // exists, or this throws.
-                    if (item.IsFlatBalance!.Value)
-                    {
-                        flat.Balance -= item.Sum;
-                    }
-                    else
-                    {
-                        flat.Landlord.Balance -= item.Sum;
-                        await _uow.LandlordRepository.Update(flat.Landlord);
-                    }
-                    await _uow.FlatRepository.Update(flat);
+                    flat.Balance -= item.Sum;
                 }
+                else
+                {
+                    flat.Landlord.Balance -= item.Sum;
+                    await _uow.LandlordRepository.Update(flat.Landlord);
+                }
+                await _uow.FlatRepository.Update(flat);
             }
-            
-            await _uow.TransactionRepository.Update(oldItem); 
-            _uow.Commit(); }
+        }
+        
+        await _uow.TransactionRepository.Update(oldItem); 
+        _uow.Commit();
     }
     
     /// <summary>
