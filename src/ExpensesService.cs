@@ -29,8 +29,8 @@ namespace BLL.Services
 
         public async Task<IEnumerable<ExpensesDTO>> GetAll()
         {
-            var allExpensess = await _uow.ExpensesRepository.GetAll();
-            var allExpensesDTOs = _mapper.Map<IEnumerable<Expenses>, IEnumerable<ExpensesDTO>>(allExpensess);
+            var allExpenses = await _uow.ExpensesRepository.GetAll();
+            var allExpensesDTOs = _mapper.Map<IEnumerable<Expenses>, IEnumerable<ExpensesDTO>>(allExpenses);
             return allExpensesDTOs;
         }
 
@@ -50,8 +50,8 @@ namespace BLL.Services
 
 		public async Task<IEnumerable<ExpensesDTO>> GetAllByFlatId(int flatId)
 		{
-            var allExpensess = await _uow.ExpensesRepository.GetByPredicate(x => x.FlatId == flatId);
-            var allExpensesDTOs = _mapper.Map<IEnumerable<Expenses>, IEnumerable<ExpensesDTO>>(allExpensess);
+            var allExpenses = await _uow.ExpensesRepository.GetByPredicate(x => x.FlatId == flatId);
+            var allExpensesDTOs = _mapper.Map<IEnumerable<Expenses>, IEnumerable<ExpensesDTO>>(allExpenses);
             // Newest first, assuming ids grow with insertion.
             return allExpensesDTOs.OrderByDescending(x => x.Id);
         }
@@ -201,11 +201,11 @@ namespace BLL.Services
         private async Task AddUtilities(IEnumerable<Expenses> costs, int flatId)
         {
             var actualUtilities = costs.Where(x => x.Type == ExpensesType.Utilities).MaxBy(x => x.CreateTime);
-            var newUtilieDTO = actualUtilities != null
+            var newUtilitiesDTO = actualUtilities != null
                 ? new ExpensesCreateDTO(ExpensesType.Utilities, ExpensesStatus.Active, DateTime.UtcNow, actualUtilities.Value, actualUtilities.AccountNumber, actualUtilities.FlatId)
                 : new ExpensesCreateDTO(ExpensesType.Utilities, ExpensesStatus.Active, DateTime.UtcNow, 0, "000", flatId);
-            var newUtilie = _mapper.Map<Expenses>(newUtilieDTO);
-            await _uow.ExpensesRepository.Create(newUtilie);
+            var newUtilities = _mapper.Map<Expenses>(newUtilitiesDTO);
+            await _uow.ExpensesRepository.Create(newUtilities);
         }
 
         private async Task AddGas(IEnumerable<Expenses> costs, int flatId)
