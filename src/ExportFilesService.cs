@@ -130,7 +130,7 @@ namespace BLL.Services
 
                     // A null balance stays null and is never started from the payment; only a flat
                     // that already has a balance is increased.
-                    flat.Balance = (flat.Balance == null) ? null : (flat.Balance! + tr.sum);
+                    flat.Balance = (flat.Balance == null) ? null : (flat.Balance + tr.sum);
                     await _uow.FlatRepository.Update(flat);
                 }
                 else
@@ -152,7 +152,7 @@ namespace BLL.Services
                 bool hasSameTransaction = allTransactionDTOs.Any(x => x.Hash == trHash);
                 if (hasSameTransaction) continue;
 
-                var flat = (await _uow.FlatRepository!.GetByPredicate(x => x.InternalId == flatNumber)).FirstOrDefault();
+                var flat = (await _uow.FlatRepository.GetByPredicate(x => x.InternalId == flatNumber)).FirstOrDefault();
                 if (flat != null)
                 {
                     ++countSuccessful;
@@ -162,7 +162,7 @@ namespace BLL.Services
                     // Landlord bills go to the landlord's balance, not the flat's, with the same
                     // rule that a null balance stays null. This reads flat.Landlord, so the flat
                     // returned by the repository has to carry its landlord.
-                    flat.Landlord.Balance = (flat.Landlord.Balance == null) ? null : (flat.Landlord.Balance! + tr.sum);
+                    flat.Landlord.Balance = (flat.Landlord.Balance == null) ? null : (flat.Landlord.Balance + tr.sum);
                     await _uow.LandlordRepository.Update(flat.Landlord);
                 }
                 else
@@ -184,8 +184,8 @@ namespace BLL.Services
         public async Task<int> SaveFlatsData(List<SyncFlatDTO> flats)
         {
             int countSyncFlats = 0;
-            int hardCodeValue = 0; // temporigly
-            int countLandlords = 0;
+            int hardCodeValue = 0; // temporarily
+            int countSkippedFlats = 0;
 
             // The existing internal IDs are read once, and each flat created in this loop is
             // added, so a repeated InternalId in the input creates no second flat.
@@ -193,7 +193,6 @@ namespace BLL.Services
             var allTenants = (await _uow.TenantRepository.GetAll()).ToList();
             var allLandlords = (await _uow.LandlordRepository.GetAll()).ToList();
             var bugEmails = new List<KeyValuePair<int, string>>();
-            var countWithoutContract = 0;
             foreach (var flat in flats)
             {
                 // Check if flat exists
@@ -292,7 +291,7 @@ namespace BLL.Services
                 {
                     // This counts every skipped row, both flats that already exist and flats whose
                     // landlord was not found.
-                    ++countLandlords;
+                    ++countSkippedFlats;
                     bugEmails.Add(new KeyValuePair<int, string>(flat.InternalId, (flat.LandlordEmail) + " phone: " + formattedLandlordPhone));
                 }
             }
